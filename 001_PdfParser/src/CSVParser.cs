@@ -169,7 +169,7 @@ namespace PdfParser
                     builder.Append(createCell(group.Name));
                     builder.Append(createCell(code.Reason));
                     builder.Append(createCell(code.Title));
-                    builder.Append(createCell(code.Title));
+                    builder.Append(createCell(code.Description));
                     builder.Append("\n");
                 }
             }

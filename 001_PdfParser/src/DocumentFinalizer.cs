@@ -569,10 +569,10 @@ namespace PdfParser
                     // new page before it again.
                     document.RemovePage(index);
 
-                    // Renders from the file on disk at index, so the result only matches the
-                    // current page while pages before it have not been added or removed since it
-                    // was opened.
-                    Bitmap bitmap = MuPdfWrapper.ExtractPage(new FileSource(fileName), index, 1f);
+                    // Renders page index + 1 (the renderer counts pages from 1) of the file on
+                    // disk, so the result only matches the current page while pages before it
+                    // have not been added or removed since it was opened.
+                    Bitmap bitmap = MuPdfWrapper.ExtractPage(new FileSource(fileName), index + 1, 1f);
                     Graphics g = Graphics.FromImage(bitmap);
                     IEnumerable<f<IRedactionGlyph, RectangleF>> rects = glyphs.Select(gr => new f<IRedactionGlyph, RectangleF> (gr, new RectangleF((float)gr.X, (float)gr.Y, (float)gr.Width, (float)gr.Height)));
                     foreach (f<IRedactionGlyph, RectangleF> r in rects)

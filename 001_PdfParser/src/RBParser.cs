@@ -64,7 +64,7 @@ namespace PdfParser
 			}
 
 			var document = new RBDocument();
-			RaiseStateChanged(State.Started, "Openning document", -1);
+			RaiseStateChanged(State.InPocess, "Openning document", -1);
 
 			// Page and bookmark mapping must happen while the Docotic document is still open.
 			using (var parser = new PdfDocument(pdfFilePath))
@@ -81,7 +81,7 @@ namespace PdfParser
 				foreach (var pdfPage in parser.Pages)
 				{
 					// Report
-					RaiseStateChanged(NORSATIX.Interfaces.PDF.State.Started, "Extracting text", pageNumber);
+					RaiseStateChanged(NORSATIX.Interfaces.PDF.State.InPocess, "Extracting text", pageNumber);
 
 					var page = new RBPage();
 
@@ -124,7 +124,7 @@ namespace PdfParser
 
 		public void SaveTiffToPdf(string tiffFileName, string pdfFileName)
 		{
-			RaiseStateChanged(State.Started, "Extracting tiff frames", -1);
+			RaiseStateChanged(State.InPocess, "Extracting tiff frames", -1);
 
 			using (var newDoc = new PdfDocument())
 			{
@@ -138,7 +138,7 @@ namespace PdfParser
 						newDoc.AddPage();
 					}
 
-					RaiseStateChanged(State.Started, "Extracting frame", i + 1);
+					RaiseStateChanged(State.InPocess, "Extracting frame", i + 1);
 
 					PdfPage pdfPage = newDoc.Pages[newDoc.PageCount - 1];
 					// The page size equals the image size in pixels, so the frame fills the page

@@ -173,7 +173,7 @@ namespace PdfParser
             mergedParagraphs.Sort(new LinesComparerY());
             foreach (List<WordWrapper> par in mergedParagraphs)
             {
-                doSetText(par, rbPage, TextLayerType.eOCR);
+                doSetText(par, rbPage, TextLayerType.OCR);
             }
         }
 
@@ -260,7 +260,7 @@ namespace PdfParser
             }
         }
 
-        private static void doSetText(IEnumerable<WordWrapper> words, IPageModel rbPage, TextLayerType textType = TextLayerType.ePDF)
+        private static void doSetText(IEnumerable<WordWrapper> words, IPageModel rbPage, TextLayerType textType = TextLayerType.PdfEmbedded)
         {
             RBTextGlyph lastWord = null;
             foreach (WordWrapper word in words)
@@ -297,10 +297,10 @@ namespace PdfParser
                 {
                     switch (textType)
                     {
-                        case TextLayerType.eOCR:
+                        case TextLayerType.OCR:
                             rbPage.OCRTextCollection.Add(gl);
                             break;
-                        case TextLayerType.ePDF:
+                        case TextLayerType.PdfEmbedded:
                             rbPage.PdfTextCollection.Add(gl);
                             break;
                     }
@@ -350,14 +350,14 @@ namespace PdfParser
             double maxScaleDiff = 10;
             switch (type)
             {
-                case TextLayerType.ePDF:
+                case TextLayerType.PdfEmbedded:
                     bool differentYs = System.Math.Abs(previous.Y - current.Y) > 1;
                     if (differentYs)
                     {
                         mergeRes = false;
                     }
                     break;
-                case TextLayerType.eOCR:
+                case TextLayerType.OCR:
                     double scale = previous.Height / current.Height;
                     if (scale > maxScaleDiff || 1.0 / scale > maxScaleDiff)
                     {

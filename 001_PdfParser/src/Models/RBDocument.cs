@@ -33,6 +33,11 @@ namespace PdfParser.Models
 			}
 		}
 
+		public void AddPage(IPageModel page)
+		{
+			pages.Add(page);
+		}
+
 		private List<IPageModel> pages
 		{ get; set; }
 		private List<IBookmarkModel> bookmarks

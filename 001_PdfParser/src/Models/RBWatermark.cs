@@ -13,7 +13,7 @@ namespace PdfParser.Models
 		public RBWatermark()
 			: base()
 		{
-			Position = WatermarkPosition.Center;
+			Position = WatermarkPosition.Middle;
 			Angle = 0;
 			IsAutoscale = true;
 			Scale = 1.0;
