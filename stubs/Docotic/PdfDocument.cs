@@ -264,8 +264,9 @@ namespace BitMiracle.Docotic.Pdf
         }
 
         /// <summary>
-        /// Under Mono, PDFsharp's compressed streams end early (mutool warns of a premature end of
-        /// the flate data), so what PDFsharp writes here is left uncompressed.
+        /// Under Mono, PDFsharp's compressed streams lack their end (mutool warns of a premature
+        /// end of the flate data), so content streams are left uncompressed. Images, which PDFsharp
+        /// always compresses, keep the warning but hold all their data.
         /// </summary>
         private static Sharp.PdfDocument Uncompressed(Sharp.PdfDocument document)
         {

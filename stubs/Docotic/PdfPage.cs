@@ -7,6 +7,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using MoonPdfLib.MuPdf;
+using UglyToad.PdfPig.DocumentLayoutAnalysis.WordExtractor;
 using Pig = UglyToad.PdfPig;
 using Sharp = PdfSharp.Pdf;
 
@@ -123,9 +124,7 @@ namespace BitMiracle.Docotic.Pdf
         /// <summary> One PdfTextData a word, with one for each of its characters </summary>
         public PdfCollection<PdfTextData> GetWords()
         {
-            var page = PigPage;
-            var topLeft = TopLeft(page);
-            return new PdfCollection<PdfTextData>(ReadWords(page).Select(word => Text(word.Text, word.Letters, topLeft)).ToList());
+            return new PdfCollection<PdfTextData>(ReadWords());
         }
 
         /// <summary>
@@ -146,8 +145,8 @@ namespace BitMiracle.Docotic.Pdf
         public PdfCollection<PdfPaintedImage> GetPaintedImages()
         {
             var page = PigPage;
-            var topLeft = TopLeft(page);
-            var images = page.GetImages().Select(image => new PdfPaintedImage(topLeft(image.BoundingBox), image)).ToList();
+            var point = TopLeft(page);
+            var images = page.GetImages().Select(image => new PdfPaintedImage(Rectangle(point, image.BoundingBox), image)).ToList();
             return new PdfCollection<PdfPaintedImage>(images);
         }
 
@@ -197,13 +196,30 @@ namespace BitMiracle.Docotic.Pdf
         }
 
         /// <summary>
-        /// Turns PdfPig's rectangles (from the crop box's bottom-left, Y up, as the page is shown)
-        /// into ones from the media box's top-left, Y down.
+        /// Turns PdfPig's points (from the crop box's bottom-left as the page is shown, turned by
+        /// its rotation, Y up) into points of the page unturned, from the media box's top-left,
+        /// Y down: the space the canvas draws in.
         /// </summary>
-        private Func<Pig.Core.PdfRectangle, PdfRectangle> TopLeft(Pig.Content.Page page)
+        private Func<Pig.Core.PdfPoint, PdfPoint> TopLeft(Pig.Content.Page page)
         {
             var crop = CropBox;
-            return rect => new PdfRectangle(rect.Left + crop.X, page.Height - rect.Top + crop.Y, rect.Width, rect.Height);
+            double width = crop.Width;
+            double height = crop.Height;
+            int rotation = page.Rotation.Value;
+            return p =>
+            {
+                double x = rotation == 90 ? width - p.Y : rotation == 180 ? width - p.X : rotation == 270 ? p.Y : p.X;
+                double y = rotation == 90 ? p.X : rotation == 180 ? height - p.Y : rotation == 270 ? height - p.X : p.Y;
+                return new PdfPoint(crop.X + x, crop.Y + height - y);
+            };
+        }
+
+        private static PdfRectangle Rectangle(Func<Pig.Core.PdfPoint, PdfPoint> point, Pig.Core.PdfRectangle rect)
+        {
+            var corners = new[] { rect.TopLeft, rect.TopRight, rect.BottomLeft, rect.BottomRight }.Select(point).ToList();
+            double left = corners.Min(c => c.X);
+            double top = corners.Min(c => c.Y);
+            return new PdfRectangle(left, top, corners.Max(c => c.X) - left, corners.Max(c => c.Y) - top);
         }
 
         private void SetMedia(double x1, double y1, double x2, double y2)
@@ -240,37 +256,36 @@ namespace BitMiracle.Docotic.Pdf
             owner.Changed();
         }
 
-        private static List<Pig.Content.Word> ReadWords(Pig.Content.Page page)
-        {
-            return page.GetWords().Where(word => !string.IsNullOrWhiteSpace(word.Text)).ToList();
-        }
-
-        /// <summary> The words grouped into lines, top to bottom, each line left to right </summary>
-        private List<List<PdfTextData>> ReadPieces()
+        private List<PdfTextData> ReadWords()
         {
             var page = PigPage;
-            var topLeft = TopLeft(page);
-            var lines = new List<List<Pig.Content.Word>>();
-            foreach (var word in ReadWords(page).OrderByDescending(w => w.Letters[0].StartBaseLine.Y))
+            var point = TopLeft(page);
+            return page.GetWords(NearestNeighbourWordExtractor.Instance).Where(word => !string.IsNullOrWhiteSpace(word.Text)).Select(word => Text(word, point)).ToList();
+        }
+
+        /// <summary> The words grouped into lines by their baselines, top to bottom, each line left to right </summary>
+        private List<List<PdfTextData>> ReadPieces()
+        {
+            var lines = new List<List<PdfTextData>>();
+            foreach (var word in ReadWords().OrderBy(w => w.TransformationMatrix.OffsetY))
             {
                 var last = lines.LastOrDefault();
-                double baseline = word.Letters[0].StartBaseLine.Y;
-                if (last != null && Math.Abs(last[0].Letters[0].StartBaseLine.Y - baseline) < word.BoundingBox.Height / 2)
+                if (last != null && Math.Abs(last[0].TransformationMatrix.OffsetY - word.TransformationMatrix.OffsetY) < word.Bounds.Height / 2)
                 {
                     last.Add(word);
                 }
                 else
                 {
-                    lines.Add(new List<Pig.Content.Word> { word });
+                    lines.Add(new List<PdfTextData> { word });
                 }
             }
 
             var result = new List<List<PdfTextData>>();
             foreach (var line in lines)
             {
-                var words = line.OrderBy(w => w.BoundingBox.Left).ToList();
-                var pieces = words.Select((w, i) => Text(i < words.Count - 1 ? w.Text + " " : w.Text, w.Letters, topLeft)).ToList();
-                foreach (var sameFont in pieces.GroupBy(p => p.Font))
+                var words = line.OrderBy(w => w.Bounds.Left).ToList();
+                var pieces = words.Select((w, i) => new PdfTextData(i < words.Count - 1 ? w.Text + " " : w.Text, w.Bounds, w.TransformationMatrix, w.Font, w.FontSize, null)).ToList();
+                foreach (var sameFont in pieces.GroupBy(p => new { p.Font, p.FontSize }))
                 {
                     double top = sameFont.Min(p => p.Bounds.Top);
                     double bottom = sameFont.Max(p => p.Bounds.Bottom);
@@ -287,15 +302,18 @@ namespace BitMiracle.Docotic.Pdf
         }
 
         /// <summary>
-        /// Text from PdfPig's letters. Each character's box is the letter's loose box, which has
+        /// A word from PdfPig's letters. Each character's box is the letter's loose box, which has
         /// the font's ascent and descent, so letters of one font on one line share top and bottom.
+        /// The matrix holds the baseline's direction, so M12 is 0 for upright text only, and its
+        /// start.
         /// </summary>
-        private PdfTextData Text(string text, IReadOnlyList<Pig.Content.Letter> letters, Func<Pig.Core.PdfRectangle, PdfRectangle> topLeft)
+        private PdfTextData Text(Pig.Content.Word word, Func<Pig.Core.PdfPoint, PdfPoint> point)
         {
-            // The direction of the baseline: M12 is 0 for upright text only.
-            var first = letters[0];
-            double dx = first.EndBaseLine.X - first.StartBaseLine.X;
-            double dy = first.EndBaseLine.Y - first.StartBaseLine.Y;
+            var first = word.Letters[0];
+            var start = point(first.StartBaseLine);
+            var end = point(first.EndBaseLine);
+            double dx = end.X - start.X;
+            double dy = end.Y - start.Y;
             double length = Math.Sqrt(dx * dx + dy * dy);
             if (length == 0)
             {
@@ -303,14 +321,12 @@ namespace BitMiracle.Docotic.Pdf
                 length = 1;
             }
 
-            var origin = topLeft(new Pig.Core.PdfRectangle(first.StartBaseLine, first.StartBaseLine));
-            var matrix = new PdfMatrix(dx / length, -dy / length, dy / length, dx / length, origin.Left, origin.Top);
-
-            var characters = letters.Select(letter => new PdfTextData(letter.Value, topLeft(letter.GlyphRectangleLoose), matrix, Font(letter), letter.PointSize, null)).ToList();
+            var matrix = new PdfMatrix(dx / length, dy / length, -dy / length, dx / length, start.X, start.Y);
+            var characters = word.Letters.Select(letter => new PdfTextData(letter.Value, Rectangle(point, letter.GlyphRectangleLoose), matrix, Font(letter), letter.PointSize, null)).ToList();
             double left = characters.Min(c => c.Bounds.Left);
             double top = characters.Min(c => c.Bounds.Top);
             var bounds = new PdfRectangle(left, top, characters.Max(c => c.Bounds.Right) - left, characters.Max(c => c.Bounds.Bottom) - top);
-            return new PdfTextData(text, bounds, matrix, Font(first), first.PointSize, characters);
+            return new PdfTextData(word.Text, bounds, matrix, Font(first), first.PointSize, characters);
         }
 
         private PdfFont Font(Pig.Content.Letter letter)
