@@ -1,5 +1,5 @@
 // Stand-in for BitMiracle.Docotic.Pdf's page content types: only the members PdfParser calls.
-using System;
+using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
 using PdfSharp.Drawing;
@@ -15,7 +15,7 @@ namespace BitMiracle.Docotic.Pdf
     /// <summary> A piece of text: a word, a character, or a word with the space after it </summary>
     public class PdfTextData : PdfPageObject
     {
-        internal PdfTextData(string text, PdfRectangle bounds, PdfMatrix matrix, PdfFont font, double fontSize, System.Collections.Generic.IList<PdfTextData> characters)
+        internal PdfTextData(string text, PdfRectangle bounds, PdfMatrix matrix, PdfFont font, double fontSize, IList<PdfTextData> characters)
         {
             Text = text;
             Bounds = bounds;
@@ -45,7 +45,7 @@ namespace BitMiracle.Docotic.Pdf
             return new PdfCollection<PdfTextData>(characters);
         }
 
-        private readonly System.Collections.Generic.IList<PdfTextData> characters;
+        private readonly IList<PdfTextData> characters;
     }
 
     public class PdfFont
