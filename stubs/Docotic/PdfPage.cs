@@ -158,7 +158,7 @@ namespace BitMiracle.Docotic.Pdf
             {
                 File.WriteAllBytes(file, owner.Snapshot());
                 float dpi = Math.Max(72f, graphics.DpiX);
-                using (var bitmap = MuPdfWrapper.ExtractPage(new FileSource(file), owner.IndexOf(this) + 1, dpi / 72f))
+                using (var bitmap = MuPdfWrapper.ExtractPage(new FileSource(file), Index + 1, dpi / 72f))
                 {
                     var state = graphics.Save();
                     graphics.PageUnit = GraphicsUnit.Point;
