@@ -95,7 +95,7 @@ namespace PdfParser
                     // Indexer of cell with boolean attribute (hoe boolean parametere are situated in file):
                     var ind = 1;
                     // If we have quotes in first cell:
-                    if (line[0] == '\"')
+                    if (line.Length > 0 && line[0] == '\"')
                     {
                         // Get whole first cell:
                         var s = line.Substring(1, line.Length - 1).Replace("\"\"", "a");
@@ -202,8 +202,9 @@ namespace PdfParser
                     bool corrupted = false;
                     List<string> cells = new List<string>();
 
-                    // If we still have data:
-                    while (!corrupted && cells.Count < 4)
+                    // If we still have data: a line used up before its fourth cell is dropped by
+                    // the count check below.
+                    while (!corrupted && cells.Count < 4 && line.Length > 0)
                     {
                         string cell = string.Empty;
 
@@ -222,9 +223,10 @@ namespace PdfParser
                         }
                         else
                         {
-                            // Each doubled quote becomes two characters here, so indexes stay
-                            // aligned with line. Only a single quote closes the cell.
-                            int tempInd = line.Replace("\"\"", "aa").IndexOf('\"', 1);
+                            // The opening quote is left out of the search, and each doubled quote
+                            // after it becomes two characters, so indexes stay aligned with line.
+                            // Only a single quote closes the cell.
+                            int tempInd = ("a" + line.Substring(1).Replace("\"\"", "aa")).IndexOf('\"');
                             if (tempInd == -1)
                             {
                                 // A missing closing quote ends cell scanning for this line, and

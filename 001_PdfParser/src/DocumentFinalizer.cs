@@ -564,11 +564,6 @@ namespace PdfParser
                 }
                 catch (Exception)
                 {
-                    // Throws away the partly filled copy before the whole page is rebuilt as one
-                    // image; the original is back at index, so the fallback's own insert puts the
-                    // new page before it again.
-                    document.RemovePage(index);
-
                     // Renders page index + 1 (the renderer counts pages from 1) of the file on
                     // disk, so the result only matches the current page while pages before it
                     // have not been added or removed since it was opened.
@@ -604,6 +599,10 @@ namespace PdfParser
                         // images are not carried into the new page at all.
                         PdfImage pdfImage = document.AddImage(tiffSImage);
 
+                        // Throws away the partly filled copy only now, so a failure above leaves it
+                        // for the outer catch to remove; the original is back at index, so the
+                        // fallback's own insert puts the new page before it again.
+                        document.RemovePage(index);
                         newPage = document.InsertPage(index);
                         newPage.Height = page.Height;
                         newPage.Width = page.Width;

@@ -34,9 +34,9 @@ namespace PdfParser.Tests
         }
 
         [Fact]
-        public void PhraseLineWithUnclosedQuoteIsSkipped()
+        public void PhraseLinesWithUnclosedQuoteOrBlankAreSkipped()
         {
-            File.WriteAllText(file, "\"broken;1;0\nplain;0;1\n");
+            File.WriteAllText(file, "\"broken;1;0\n\nplain;0;1\n");
 
             var loaded = CSVParser.LoadPhrases(file);
 
@@ -48,24 +48,27 @@ namespace PdfParser.Tests
         {
             var privacy = new RBReasonGroup("Privacy");
             privacy.Codes.Add(new RBReasonCode("b6", "Privacy", "Personal info"));
-            privacy.Codes.Add(new RBReasonCode("b7", "Law \"C\"", "Law; enforcement"));
+            privacy.Codes.Add(new RBReasonCode("b7", "\"C\" law", "Law; enforcement"));
 
             CSVParser.SaveGroups(file, new IReasonGroup[] { privacy });
             var group = Assert.Single(CSVParser.LoadGroups(file));
 
             Assert.Equal("Privacy", group.Name);
             Assert.Equal(new[] { "b6", "b7" }, group.Codes.Select(c => c.Reason));
-            Assert.Equal(new[] { "Privacy", "Law \"C\"" }, group.Codes.Select(c => c.Title));
+            Assert.Equal(new[] { "Privacy", "\"C\" law" }, group.Codes.Select(c => c.Title));
             Assert.Equal(new[] { "Personal info", "Law; enforcement" }, group.Codes.Select(c => c.Description));
         }
 
         [Fact]
-        public void GroupRowsMergeByNameAndUnclosedQuoteLinesAreSkipped()
+        public void GroupRowsMergeByNameAndUnclosedQuoteAndShortLinesAreSkipped()
         {
             File.WriteAllText(file,
                 "\"A\";\"1\";\"t1\";\"d1\";\n" +
                 "\"B\";\"2\";\"t2\";\"d2\";\n" +
                 "\"A\";\"3\";\"t3\";\"d3;\n" +
+                "\n" +
+                "A;5;t5\n" +
+                "\"A\";\"6\";\"t6\";\n" +
                 "\"A\";\"4\";\"t4\";\"d4\";\n");
 
             var groups = CSVParser.LoadGroups(file);
