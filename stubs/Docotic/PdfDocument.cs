@@ -36,7 +36,7 @@ namespace BitMiracle.Docotic.Pdf
             Permissions = new PdfPermissions();
             foreach (Sharp.PdfPage page in inner.Pages)
             {
-                pages.Add(new PdfPage(this, page));
+                pages.Add(new PdfPage(this, page) { Source = SourceOf(path, pages.Count) });
             }
         }
 
@@ -99,8 +99,10 @@ namespace BitMiracle.Docotic.Pdf
             return page;
         }
 
+        /// <summary> Removes the page; the document's own bookmarks that went to it go nowhere </summary>
         public void RemovePage(int index)
         {
+            PdfOutlineItem.Unlink(inner.Outlines, pages[index]);
             inner.Pages.RemoveAt(index);
             pages.RemoveAt(index);
             Changed();
@@ -111,9 +113,9 @@ namespace BitMiracle.Docotic.Pdf
         {
             using (var other = PdfReader.Open(path, PdfDocumentOpenMode.Import))
             {
-                foreach (Sharp.PdfPage page in other.Pages)
+                for (int i = 0; i < other.PageCount; i++)
                 {
-                    pages.Add(new PdfPage(this, inner.AddPage(page)));
+                    pages.Add(new PdfPage(this, inner.AddPage(other.Pages[i])) { Source = SourceOf(path, i) });
                 }
             }
 
@@ -241,6 +243,13 @@ namespace BitMiracle.Docotic.Pdf
                     outlinesEdited = false;
                 }
 
+                // PDFsharp writes no outline object without entries, but the catalog still names
+                // it: a document without bookmarks is written without an outline.
+                if (inner.Outlines.Count == 0)
+                {
+                    inner.Internals.Catalog.Elements.Remove("/Outlines");
+                }
+
                 using (var stream = new MemoryStream())
                 {
                     inner.Save(stream, false);
@@ -256,6 +265,12 @@ namespace BitMiracle.Docotic.Pdf
             }
 
             return bytes;
+        }
+
+        /// <summary> Names a page of a file, so that documents opened from the same file can match their pages </summary>
+        private static string SourceOf(string path, int index)
+        {
+            return Path.GetFullPath(path) + "#" + index;
         }
 
         private static Sharp.PdfDocument Open(byte[] pdf)

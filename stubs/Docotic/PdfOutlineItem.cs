@@ -1,8 +1,11 @@
 // Stand-in for BitMiracle.Docotic.Pdf's outline (bookmarks) and go-to actions: only the members
-// PdfParser calls. Bookmarks are read by PdfPig and written into the document by PDFsharp.
+// PdfParser calls. Bookmarks are read from PDFsharp's outline of the document, every entry in the
+// file's order and nesting, and written back into it by PDFsharp. An entry goes to a page when
+// PDFsharp finds one: a destination array, or a go-to action with an array or a name it resolves;
+// a destination given directly as a name is not resolved, and such an entry goes nowhere.
 using System.Collections.Generic;
+using System.Linq;
 using PdfSharp.Pdf;
-using UglyToad.PdfPig.Outline;
 
 namespace BitMiracle.Docotic.Pdf
 {
@@ -38,14 +41,16 @@ namespace BitMiracle.Docotic.Pdf
 
         /// <summary>
         /// An entry with the action; a go-to action read from another document goes to the page
-        /// with the same index here, at the same Left and Top.
+        /// here that was read from the same page of the same file, wherever it stands now, at the
+        /// same Left and Top, and nowhere when no page here was.
         /// </summary>
         public PdfOutlineItem AddChild(string title, PdfAction action)
         {
             var goTo = action as PdfGoToAction;
             if (goTo != null && goTo.View.Page != null && goTo.View.Page.Owner != owner)
             {
-                action = new PdfGoToAction(owner.Pages[goTo.View.Page.Index], goTo.View.Left, goTo.View.Top);
+                var page = owner.Pages.FirstOrDefault(p => p.Source != null && p.Source == goTo.View.Page.Source);
+                action = page == null ? null : new PdfGoToAction(page, goTo.View.Left, goTo.View.Top);
             }
 
             return Add(title, action);
@@ -57,20 +62,31 @@ namespace BitMiracle.Docotic.Pdf
             owner.OutlinesChanged();
         }
 
-        /// <summary> The document's bookmarks as PdfPig reads them </summary>
+        /// <summary> The document's bookmarks as PDFsharp reads them </summary>
         internal static PdfOutlineItem ReadRoot(PdfDocument owner)
         {
             var root = new PdfOutlineItem(owner, null, null);
-            Bookmarks bookmarks;
-            if (owner.Reader.TryGetBookmarks(out bookmarks))
-            {
-                root.Read(bookmarks.Roots);
-            }
-
+            root.Read(owner.Inner.Outlines);
             return root;
         }
 
-        /// <summary> Replaces PDFsharp's outlines with these children </summary>
+        /// <summary> Entries of PDFsharp's outlines that go to the page go nowhere from now on </summary>
+        internal static void Unlink(PdfOutlineCollection outlines, PdfPage page)
+        {
+            foreach (var outline in outlines)
+            {
+                if (outline.DestinationPage != null && outline.DestinationPage.Reference == page.Inner.Reference)
+                {
+                    outline.DestinationPage = null;
+                    outline.Elements.Remove("/Dest");
+                    outline.Elements.Remove("/A");
+                }
+
+                Unlink(outline.Outlines, page);
+            }
+        }
+
+        /// <summary> Replaces PDFsharp's outlines with these children; one to a removed page goes nowhere </summary>
         internal void Write(PdfOutlineCollection outlines)
         {
             outlines.Clear();
@@ -78,7 +94,7 @@ namespace BitMiracle.Docotic.Pdf
             {
                 var goTo = child.Action as PdfGoToAction;
                 var outline = new PdfOutline { Title = child.Title, Opened = true };
-                if (goTo != null && goTo.View.Page != null)
+                if (goTo != null && goTo.View.Page != null && goTo.View.Page.Index >= 0)
                 {
                     var page = goTo.View.Page;
                     outline.DestinationPage = page.Inner;
@@ -92,23 +108,22 @@ namespace BitMiracle.Docotic.Pdf
             }
         }
 
-        private void Read(IEnumerable<BookmarkNode> nodes)
+        private void Read(PdfOutlineCollection outlines)
         {
-            foreach (var node in nodes)
+            foreach (var outline in outlines)
             {
                 PdfAction action = null;
-                var target = node as DocumentBookmarkNode;
-                if (target != null && target.PageNumber >= 1 && target.PageNumber <= owner.PageCount)
+                var target = outline.DestinationPage;
+                var page = target == null ? null : owner.Pages.FirstOrDefault(p => p.Inner.Reference == target.Reference);
+                if (page != null)
                 {
-                    var page = owner.Pages[target.PageNumber - 1];
                     var media = page.Inner.MediaBox;
-                    var coordinates = target.Destination.Coordinates;
-                    action = new PdfGoToAction(page, (coordinates.Left ?? media.X1) - media.X1, media.Y2 - (coordinates.Top ?? media.Y2));
+                    action = new PdfGoToAction(page, (outline.Left ?? media.X1) - media.X1, media.Y2 - (outline.Top ?? media.Y2));
                 }
 
-                var item = new PdfOutlineItem(owner, node.Title, action);
+                var item = new PdfOutlineItem(owner, outline.Title, action);
                 children.Add(item);
-                item.Read(node.Children);
+                item.Read(outline.Outlines);
             }
         }
 

@@ -175,6 +175,9 @@ namespace BitMiracle.Docotic.Pdf
 
         internal Sharp.PdfPage Inner { get; set; }
 
+        /// <summary> The file and page index it was read from; null for a page made here </summary>
+        internal string Source { get; set; }
+
         internal PdfDocument Owner
         {
             get { return owner; }
