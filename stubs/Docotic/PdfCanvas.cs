@@ -51,12 +51,17 @@ namespace BitMiracle.Docotic.Pdf
             }
         }
 
-        /// <summary> Draws the text with its top-left corner at the point </summary>
+        /// <summary>
+        /// Draws the text with its top-left corner at the point: its baseline lies the font's
+        /// ascent below, so text read off a page and drawn back in its font stands where it was read.
+        /// </summary>
         public void DrawString(PdfPoint point, string text)
         {
             XFont font = CurrentFont();
             XBrush brush = Brush.ToXBrush();
-            Paint(g => g.DrawString(text, font, brush, point.X, point.Y, XStringFormats.TopLeft));
+            double? ascent = Font == null ? null : Font.Ascent;
+            double y = point.Y + (ascent ?? 0) * FontSize;
+            Paint(g => g.DrawString(text, font, brush, point.X, y, ascent.HasValue ? XStringFormats.BaseLineLeft : XStringFormats.TopLeft));
         }
 
         /// <summary>
@@ -141,10 +146,13 @@ namespace BitMiracle.Docotic.Pdf
             DrawImage(image, point.X, point.Y, size.Width, size.Height, angle);
         }
 
-        /// <summary> Draws the image with its top-left at x, y, turned counterclockwise about that point </summary>
+        /// <summary>
+        /// Draws the image with its top-left at x, y, turned counterclockwise about that point, with
+        /// the brush's opacity
+        /// </summary>
         public void DrawImage(PdfImage image, double x, double y, double width, double height, double angle)
         {
-            XImage xImage = image.XImage;
+            XImage xImage = Brush.Opacity < 100 ? image.Faded(Math.Max(0, Brush.Opacity)) : image.XImage;
             Paint(g =>
             {
                 var state = g.Save();

@@ -1,5 +1,6 @@
 // Stand-in for BitMiracle.Docotic.Pdf's page content types: only the members PdfParser calls.
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using PdfSharp.Drawing;
@@ -69,7 +70,14 @@ namespace BitMiracle.Docotic.Pdf
 
         public bool Strikeout { get; private set; }
 
-        /// <summary> The PDFsharp font to draw with; DejaVuFontResolver finds its face </summary>
+        /// <summary>
+        /// The height of its text's top above the baseline, in em: the one the text read in this
+        /// font was measured with, else that of the standard PDF font of its name; null for other
+        /// fonts, whose text is drawn with the ascent of the face that draws it.
+        /// </summary>
+        internal double? Ascent { get; set; }
+
+        /// <summary> The PDFsharp font to draw with; DebianFontResolver finds its face </summary>
         internal XFont ToXFont(double size)
         {
             var style = (Bold ? XFontStyleEx.Bold : 0) | (Italic ? XFontStyleEx.Italic : 0)
@@ -102,14 +110,37 @@ namespace BitMiracle.Docotic.Pdf
             }
         }
 
+        /// <summary>
+        /// The image with its alpha scaled to the opacity in percent. PDFsharp sets an opaque fill
+        /// before each image it paints, so the opacity goes into the image's own soft mask.
+        /// </summary>
+        internal XImage Faded(int opacity)
+        {
+            using (var source = new Bitmap(new MemoryStream(Png)))
+            using (var faded = new Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb))
+            using (var stream = new MemoryStream())
+            {
+                using (var graphics = Graphics.FromImage(faded))
+                using (var attributes = new ImageAttributes())
+                {
+                    attributes.SetColorMatrix(new ColorMatrix { Matrix33 = opacity / 100f });
+                    graphics.DrawImage(source, new Rectangle(0, 0, source.Width, source.Height), 0, 0, source.Width, source.Height, GraphicsUnit.Pixel, attributes);
+                }
+
+                faded.Save(stream, ImageFormat.Png);
+                return XImage.FromStream(new MemoryStream(stream.ToArray()));
+            }
+        }
+
         private XImage xImage;
     }
 
     public class PdfPaintedImage
     {
-        internal PdfPaintedImage(PdfRectangle bounds, Pig.Content.IPdfImage image)
+        internal PdfPaintedImage(PdfRectangle bounds, Pig.Content.IPdfImage image, RotateFlipType painted)
         {
             Bounds = bounds;
+            this.painted = painted;
             byte[] png;
             if (!image.TryGetPng(out png))
             {
@@ -129,9 +160,16 @@ namespace BitMiracle.Docotic.Pdf
 
         public PdfImage Image { get; private set; }
 
+        /// <summary> Writes the image's pixels turned and flipped as the page paints them </summary>
         public void SaveAsPainted(Stream stream, PdfExtractedImageFormat format)
         {
-            stream.Write(Image.Png, 0, Image.Png.Length);
+            using (var bitmap = new Bitmap(new MemoryStream(Image.Png)))
+            {
+                bitmap.RotateFlip(painted);
+                bitmap.Save(stream, ImageFormat.Png);
+            }
         }
+
+        private readonly RotateFlipType painted;
     }
 }

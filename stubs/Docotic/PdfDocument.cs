@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf.IO;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using Pig = UglyToad.PdfPig;
 using Sharp = PdfSharp.Pdf;
 
@@ -17,7 +18,7 @@ namespace BitMiracle.Docotic.Pdf
         {
             if (GlobalFontSettings.FontResolver == null)
             {
-                GlobalFontSettings.FontResolver = new DejaVuFontResolver();
+                GlobalFontSettings.FontResolver = new DebianFontResolver();
             }
         }
 
@@ -139,6 +140,8 @@ namespace BitMiracle.Docotic.Pdf
             if (!fonts.TryGetValue(key, out font))
             {
                 font = new PdfFont(name, bold, italic, underline, strikeout);
+                var metrics = Standard14.GetAdobeFontMetrics(name.Replace(" ", string.Empty));
+                font.Ascent = metrics == null ? (double?)null : metrics.Ascender / 1000;
                 fonts[key] = font;
             }
 

@@ -146,7 +146,7 @@ namespace BitMiracle.Docotic.Pdf
         {
             var page = PigPage;
             var point = TopLeft(page);
-            var images = page.GetImages().Select(image => new PdfPaintedImage(Rectangle(point, image.BoundingBox), image)).ToList();
+            var images = page.GetImages().Select(image => new PdfPaintedImage(Rectangle(point, image.BoundingBox), image, Painted(point, image.BoundingBox))).ToList();
             return new PdfCollection<PdfPaintedImage>(images);
         }
 
@@ -223,6 +223,32 @@ namespace BitMiracle.Docotic.Pdf
             double left = corners.Min(c => c.X);
             double top = corners.Min(c => c.Y);
             return new PdfRectangle(left, top, corners.Max(c => c.X) - left, corners.Max(c => c.Y) - top);
+        }
+
+        /// <summary>
+        /// How an image's pixels are turned and flipped as painted on the page: its top-left,
+        /// top-right and bottom-left pixels lie at the box's corners of the same names, as the
+        /// image's space maps onto the page, which give the directions of its rows and columns.
+        /// </summary>
+        private static RotateFlipType Painted(Func<Pig.Core.PdfPoint, PdfPoint> point, Pig.Core.PdfRectangle box)
+        {
+            var topLeft = point(box.TopLeft);
+            var topRight = point(box.TopRight);
+            var bottomLeft = point(box.BottomLeft);
+            double rowX = topRight.X - topLeft.X;
+            double rowY = topRight.Y - topLeft.Y;
+            double columnX = bottomLeft.X - topLeft.X;
+            double columnY = bottomLeft.Y - topLeft.Y;
+            if (Math.Abs(rowX) >= Math.Abs(rowY))
+            {
+                return rowX > 0
+                    ? (columnY > 0 ? RotateFlipType.RotateNoneFlipNone : RotateFlipType.RotateNoneFlipY)
+                    : (columnY > 0 ? RotateFlipType.RotateNoneFlipX : RotateFlipType.Rotate180FlipNone);
+            }
+
+            return rowY > 0
+                ? (columnX < 0 ? RotateFlipType.Rotate90FlipNone : RotateFlipType.Rotate90FlipX)
+                : (columnX > 0 ? RotateFlipType.Rotate270FlipNone : RotateFlipType.Rotate270FlipX);
         }
 
         private void SetMedia(double x1, double y1, double x2, double y2)
@@ -326,6 +352,12 @@ namespace BitMiracle.Docotic.Pdf
 
             var matrix = new PdfMatrix(dx / length, dy / length, -dy / length, dx / length, start.X, start.Y);
             var characters = word.Letters.Select(letter => new PdfTextData(letter.Value, Rectangle(point, letter.GlyphRectangleLoose), matrix, Font(letter), letter.PointSize, null)).ToList();
+            if (dy == 0 && dx > 0 && first.PointSize > 0)
+            {
+                // Upright text: its font carries the ascent it was read with, for DrawString.
+                characters[0].Font.Ascent = (start.Y - characters[0].Bounds.Top) / first.PointSize;
+            }
+
             double left = characters.Min(c => c.Bounds.Left);
             double top = characters.Min(c => c.Bounds.Top);
             var bounds = new PdfRectangle(left, top, characters.Max(c => c.Bounds.Right) - left, characters.Max(c => c.Bounds.Bottom) - top);
