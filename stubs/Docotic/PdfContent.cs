@@ -112,11 +112,14 @@ namespace BitMiracle.Docotic.Pdf
 
         /// <summary>
         /// The image with its alpha scaled to the opacity in percent. PDFsharp sets an opaque fill
-        /// before each image it paints, so the opacity goes into the image's own soft mask.
+        /// before each image it paints, so the opacity goes into the image's own soft mask. The
+        /// pixels are copied to 32 bpp with alpha first: libgdiplus scales the colour, not the
+        /// alpha, of a source without an alpha channel.
         /// </summary>
         internal XImage Faded(int opacity)
         {
-            using (var source = new Bitmap(new MemoryStream(Png)))
+            using (var stored = new Bitmap(new MemoryStream(Png)))
+            using (var source = new Bitmap(stored))
             using (var faded = new Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb))
             using (var stream = new MemoryStream())
             {
