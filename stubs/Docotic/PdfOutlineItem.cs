@@ -1,11 +1,12 @@
 // Stand-in for BitMiracle.Docotic.Pdf's outline (bookmarks) and go-to actions: only the members
 // PdfParser calls. Bookmarks are read from PDFsharp's outline of the document, every entry in the
 // file's order and nesting, and written back into it by PDFsharp. An entry goes to a page when
-// PDFsharp finds one: a destination array, or a go-to action with an array or a name it resolves;
-// a destination given directly as a name is not resolved, and such an entry goes nowhere.
+// PDFsharp finds one (a destination array, or a go-to action with an array or a name), or when its
+// destination is a name that the catalog's name tree or /Dests dictionary gives a page.
 using System.Collections.Generic;
 using System.Linq;
 using PdfSharp.Pdf;
+using PdfSharp.Pdf.Advanced;
 
 namespace BitMiracle.Docotic.Pdf
 {
@@ -75,7 +76,8 @@ namespace BitMiracle.Docotic.Pdf
         {
             foreach (var outline in outlines)
             {
-                if (outline.DestinationPage != null && outline.DestinationPage.Reference == page.Inner.Reference)
+                var target = Resolved(outline, page.Owner).DestinationPage;
+                if (target != null && target.Reference == page.Inner.Reference)
                 {
                     outline.DestinationPage = null;
                     outline.Elements.Remove("/Dest");
@@ -113,18 +115,78 @@ namespace BitMiracle.Docotic.Pdf
             foreach (var outline in outlines)
             {
                 PdfAction action = null;
-                var target = outline.DestinationPage;
+                var destination = Resolved(outline, owner);
+                var target = destination.DestinationPage;
                 var page = target == null ? null : owner.Pages.FirstOrDefault(p => p.Inner.Reference == target.Reference);
                 if (page != null)
                 {
                     var media = page.Inner.MediaBox;
-                    action = new PdfGoToAction(page, (outline.Left ?? media.X1) - media.X1, media.Y2 - (outline.Top ?? media.Y2));
+                    action = new PdfGoToAction(page, (destination.Left ?? media.X1) - media.X1, media.Y2 - (destination.Top ?? media.Y2));
                 }
 
                 var item = new PdfOutlineItem(owner, outline.Title, action);
                 children.Add(item);
                 item.Read(outline.Outlines);
             }
+        }
+
+        /// <summary>
+        /// The entry, or where its /Dest is a name, an outline that PDFsharp reads from the
+        /// destination that name stands for; the entry itself when the name is not found
+        /// </summary>
+        private static PdfOutline Resolved(PdfOutline outline, PdfDocument owner)
+        {
+            var name = outline.Elements.GetValue("/Dest");
+            if (outline.DestinationPage != null || !(name is PdfString || name is PdfName))
+            {
+                return outline;
+            }
+
+            string key = name is PdfName ? ((PdfName)name).Value.Substring(1) : ((PdfString)name).Value;
+            var catalog = owner.Inner.Internals.Catalog.Elements;
+            var names = catalog.GetDictionary("/Names");
+            var dests = catalog.GetDictionary("/Dests");
+            var destination = Find(names == null ? null : names.Elements.GetDictionary("/Dests"), key)
+                ?? (dests == null ? null : dests.Elements["/" + key]);
+            if (destination is PdfReference)
+            {
+                destination = ((PdfReference)destination).Value;
+            }
+
+            var array = destination is PdfDictionary ? ((PdfDictionary)destination).Elements.GetArray("/D") : destination as PdfArray;
+            if (array == null)
+            {
+                return outline;
+            }
+
+            var entry = new PdfDictionary(owner.Inner);
+            entry.Elements["/Dest"] = array;
+            return new PdfOutline(entry);
+        }
+
+        /// <summary> The value of the key in the name tree under the node, through its /Kids </summary>
+        private static PdfItem Find(PdfDictionary node, string key)
+        {
+            var names = node == null ? null : node.Elements.GetArray("/Names");
+            for (int i = 0; names != null && i + 1 < names.Elements.Count; i += 2)
+            {
+                if (names.Elements.GetString(i) == key)
+                {
+                    return names.Elements[i + 1];
+                }
+            }
+
+            var kids = node == null ? null : node.Elements.GetArray("/Kids");
+            for (int i = 0; kids != null && i < kids.Elements.Count; i++)
+            {
+                var value = Find(kids.Elements.GetDictionary(i), key);
+                if (value != null)
+                {
+                    return value;
+                }
+            }
+
+            return null;
         }
 
         private PdfOutlineItem Add(string title, PdfAction action)
