@@ -43,6 +43,11 @@ namespace PdfParser.Tests
             Assert.Equal(new RectangleF(33, 10, 5, 12), glyph.GetCharLocation(4));
             Assert.Equal(28, glyph.Width);
             Assert.Throws<IndexOutOfRangeException>(() => glyph.GetCharLocation(5));
+
+            var line = new RBTextGlyph();
+            line.Append(Glyph("cd", 28, 28, 33));
+            Assert.Equal("cd", line.Text);
+            Assert.Equal(new RectangleF(33, 10, 5, 12), line.GetCharLocation(1));
         }
 
         [Fact]

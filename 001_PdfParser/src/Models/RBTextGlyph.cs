@@ -125,6 +125,21 @@ namespace PdfParser.Models
 				return;
 			}
 
+			// A glyph with no text yet has no last character to span a space from, so it takes the
+			// other glyph's characters and box as they are.
+			if (text.Length == 0)
+			{
+				text = glyph.text;
+				charsX = (float[])glyph.charsX.Clone();
+				charsWidth = (float[])glyph.charsWidth.Clone();
+				charAvailableMask = (bool[])glyph.charAvailableMask.Clone();
+				X = glyph.X;
+				Y = glyph.Y;
+				Width = glyph.Width;
+				Height = glyph.Height;
+				return;
+			}
+
 			Y = Math.Min(Y, glyph.Y);
 			Height = Math.Max(Height, glyph.Height);
 
