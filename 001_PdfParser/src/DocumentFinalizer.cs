@@ -496,6 +496,7 @@ namespace PdfParser
                     JpegBitmapEncoder pngBitmapEncoder = new JpegBitmapEncoder();
                     pngBitmapEncoder.Frames.Add(BitmapFrame.Create(image));
                     pngBitmapEncoder.Save(memoryStream);
+                    memoryStream.Seek(0, SeekOrigin.Begin);
 
                     System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(memoryStream);
                     documentImages[image] = document.AddImage(bmp);
@@ -512,8 +513,9 @@ namespace PdfParser
 
         private RectangleF transformRectangle(RectangleF rect, int angle)
         {            
-            // Only quarter turns of 90 and 270 swap the sides; 0 and 180 keep the box as it is.
-            bool toRotate = angle % 180 == 90;
+            // Only quarter turns of 90 and 270 (or -90 and -270) swap the sides; 0 and 180 keep the
+            // box as it is.
+            bool toRotate = Math.Abs(angle % 180) == 90;
             float width = toRotate? rect.Height : rect.Width;
             float height = toRotate? rect.Width : rect.Height;
             float x = rect.X;
@@ -577,10 +579,13 @@ namespace PdfParser
                         // units agree.
                         g.FillRectangle(System.Drawing.Brushes.White, r.Rect);
                     }
+                    g.Dispose();
 
                     using (MemoryStream ms = new MemoryStream())
                     {
                         bitmap.Save(ms, ImageFormat.Tiff);
+                        bitmap.Dispose();
+                        ms.Seek(0, SeekOrigin.Begin);
 
                         System.Drawing.Image tiffSImage = System.Drawing.Image.FromStream(ms);
                         ImageCodecInfo codecInfo = ImageCodecInfo.GetImageEncoders()
@@ -615,15 +620,16 @@ namespace PdfParser
                         newPage.CropBox = page.CropBox;
 
                         newPage.Canvas.DrawImage(pdfImage, 0, 0);
+                        tiffSImage.Dispose();
                     }
                 }
             }
             catch (Exception) 
             {
                 // Any failure, including in the image fallback, drops the inserted copy so the
-                // original page stays unchanged at its index.
+                // original page stays unchanged at its index, and is passed on to the caller.
                 document.RemovePage(index);
-                return;
+                throw;
             }
             // Reached only when the new page was filled; the original has moved to index + 1
             // because the copy was inserted before it, so removing it leaves the rebuilt page at
@@ -834,6 +840,9 @@ namespace PdfParser
 
                     PdfImage modifiedImage = document.AddImage(originalImage);
                     pageCanvas.DrawImage(modifiedImage, image.Bounds.Location, image.Bounds.Size, 0);
+                    originalImageGraphics.Dispose();
+                    originalImage.Dispose();
+                    ms.Dispose();
                 }                
             }
         }
