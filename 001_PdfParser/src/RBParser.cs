@@ -150,6 +150,7 @@ namespace PdfParser
 				}
 
 				newDoc.Save(pdfFileName);
+				images.ForEach(image => image.Dispose());
 			}
 		}
 
@@ -378,8 +379,10 @@ namespace PdfParser
 				bitmap.SelectActiveFrame(FrameDimension.Page, i);
 				MemoryStream mstream = new MemoryStream();
 				bitmap.Save(mstream, ImageFormat.Tiff);
+				mstream.Seek(0, SeekOrigin.Begin);
 				result.Add(Image.FromStream(mstream));
 			}
+			bitmap.Dispose();
 
 			return result;
 		}
