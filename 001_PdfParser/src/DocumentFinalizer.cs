@@ -571,8 +571,8 @@ namespace PdfParser
                     // have not been added or removed since it was opened.
                     Bitmap bitmap = MuPdfWrapper.ExtractPage(new FileSource(fileName), index + 1, 1f);
                     Graphics g = Graphics.FromImage(bitmap);
-                    IEnumerable<f<IRedactionGlyph, RectangleF>> rects = glyphs.Select(gr => new f<IRedactionGlyph, RectangleF> (gr, new RectangleF((float)gr.X, (float)gr.Y, (float)gr.Width, (float)gr.Height)));
-                    foreach (f<IRedactionGlyph, RectangleF> r in rects)
+                    IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> rects = glyphs.Select(gr => new GlyphRectangle<IRedactionGlyph, RectangleF> (gr, new RectangleF((float)gr.X, (float)gr.Y, (float)gr.Width, (float)gr.Height)));
+                    foreach (GlyphRectangle<IRedactionGlyph, RectangleF> r in rects)
                     {
                         // Rectangles are filled in bitmap pixels with page coordinates, so the
                         // fill lands over the glyphs only when the rendering scale makes the two
@@ -791,11 +791,11 @@ namespace PdfParser
         {
             PdfCanvas pageCanvas = newPage.Canvas;
             IEnumerable<PdfPaintedImage> images = oldPage.GetPaintedImages();
-            IEnumerable<f<IRedactionGlyph, RectangleF>> glyps = glyphs.Select(g => new f<IRedactionGlyph, RectangleF> (g, new RectangleF((float)g.X, (float)g.Y, (float)g.Width, (float)g.Height)));
+            IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> glyps = glyphs.Select(g => new GlyphRectangle<IRedactionGlyph, RectangleF> (g, new RectangleF((float)g.X, (float)g.Y, (float)g.Width, (float)g.Height)));
             foreach (PdfPaintedImage image in images)
             {
                 System.Drawing.RectangleF imageRect = image.Bounds.ToRectangleF();
-                IEnumerable<f<IRedactionGlyph, RectangleF>> intersectingGlyphs = glyps.Where(gr => gr.Rect.IntersectsWith(imageRect));
+                IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> intersectingGlyphs = glyps.Where(gr => gr.Rect.IntersectsWith(imageRect));
                 if (intersectingGlyphs.Count() == 0)
                 {
                     // Images that touch no redaction area are drawn again unchanged from the same
@@ -830,7 +830,7 @@ namespace PdfParser
                         translated.Y *= hFactor;
                         translated.Height *= hFactor;
 
-                        Color cl = ig.Glyhp.Color;
+                        Color cl = ig.Glyph.Color;
                         System.Drawing.Color color = System.Drawing.Color.FromArgb(cl.A, cl.R, cl.G, cl.B);
                         System.Drawing.Brush pen = new SolidBrush(color);
                         
