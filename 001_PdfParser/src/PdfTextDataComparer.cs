@@ -8,7 +8,7 @@ namespace PdfParser
     /// Orders text items left to right by the left edge of their bounds only; vertical position is
     /// ignored.
     /// </summary>
-    class PdfTextDataComparfer : IComparer<PdfTextData>
+    class PdfTextDataComparer : IComparer<PdfTextData>
     {
         public int Compare(PdfTextData x, PdfTextData y)
         {
