@@ -304,7 +304,7 @@ namespace PdfParser
                 PdfAction action = null;
                 try
                 {  
-                    action = ((PdfOutlineItem)(object)b.PdfOutline).Action;
+                    action = ((PdfOutlineItem)b.PdfOutline).Action;
                 }
                 catch (Exception) { action = null; }
                 return action;
@@ -455,10 +455,10 @@ namespace PdfParser
             canvas.Font = document.AddFont(model.FontFamily.ToString(), model.IsBold, model.IsItalic, model.IsUnderlined, model.IsCrossed);
             canvas.FontSize = fontSize;
             int offset = 0;
-            float ksi = 1.05f;
+            float scaleStep = 1.05f;
             // The box starts 5% taller, and the loop below grows the box or shrinks the font by 5%
             // each time until DrawText reports it drew something.
-            location.Height *= ksi;
+            location.Height *= scaleStep;
             // The loop only ends once DrawText returns a nonzero value; with no strategy that
             // changes the box or font, text that does not fit loops forever.
             while (offset == 0)
@@ -470,15 +470,15 @@ namespace PdfParser
                     if (model.TextAlignment == TextAlignment.Right)
                     {
                         // Right-aligned text grows to the left, so its right edge stays in place.
-                        location.X -= location.Width * (ksi - 1);
+                        location.X -= location.Width * (scaleStep - 1);
                     }
-                    location.Height = location.Height * ksi;
-                    location.Width = location.Width * ksi;
+                    location.Height = location.Height * scaleStep;
+                    location.Width = location.Width * scaleStep;
                 }
 
                 if (strategy == FitStrategy.AdjustFont || strategy == FitStrategy.AdjustFontAndSize)
                 {
-                    fontSize -= (fontSize * (ksi - 1));
+                    fontSize -= (fontSize * (scaleStep - 1));
                     canvas.FontSize = fontSize;
                 }
             }
@@ -492,10 +492,10 @@ namespace PdfParser
             {
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    // Encodes as JPEG whatever the variable name says, so transparency is lost.
-                    JpegBitmapEncoder pngBitmapEncoder = new JpegBitmapEncoder();
-                    pngBitmapEncoder.Frames.Add(BitmapFrame.Create(image));
-                    pngBitmapEncoder.Save(memoryStream);
+                    // Encodes as JPEG, so transparency is lost.
+                    JpegBitmapEncoder jpegBitmapEncoder = new JpegBitmapEncoder();
+                    jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(image));
+                    jpegBitmapEncoder.Save(memoryStream);
                     memoryStream.Seek(0, SeekOrigin.Begin);
 
                     System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(memoryStream);
@@ -587,7 +587,7 @@ namespace PdfParser
                         bitmap.Dispose();
                         ms.Seek(0, SeekOrigin.Begin);
 
-                        System.Drawing.Image tiffSImage = System.Drawing.Image.FromStream(ms);
+                        System.Drawing.Image tiffImage = System.Drawing.Image.FromStream(ms);
                         ImageCodecInfo codecInfo = ImageCodecInfo.GetImageEncoders()
                                                                  .Where(enc => enc.CodecName.ToLower().Contains("tiff"))
                                                                  .FirstOrDefault();
@@ -597,12 +597,9 @@ namespace PdfParser
                             throw new NotSupportedException();
                         }
 
-                        EncoderParameters ep = new EncoderParameters(2);
-                        ep.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)EncoderValue.CompressionLZW);
-
                         // The page is rebuilt from this flattened image, so the original text and
                         // images are not carried into the new page at all.
-                        PdfImage pdfImage = document.AddImage(tiffSImage);
+                        PdfImage pdfImage = document.AddImage(tiffImage);
 
                         // Throws away the partly filled copy only now, so a failure above leaves it
                         // for the outer catch to remove; the original is back at index, so the
@@ -620,7 +617,7 @@ namespace PdfParser
                         newPage.CropBox = page.CropBox;
 
                         newPage.Canvas.DrawImage(pdfImage, 0, 0);
-                        tiffSImage.Dispose();
+                        tiffImage.Dispose();
                     }
                 }
             }
@@ -656,26 +653,26 @@ namespace PdfParser
             // The second OrderBy replaces the first, so the list is sorted by Top alone and items
             // with equal Top keep their Left order from the stable sort.
             List<PdfTextData> textDatas = textObjects.OfType<PdfTextData>().OrderBy(x => x.Bounds.Left).OrderBy(x => x.Bounds.Top).ToList<PdfTextData>();
-            List<PdfTextDataList> separeteLines = new List<PdfTextDataList>();
+            List<PdfTextDataList> separateLines = new List<PdfTextDataList>();
             foreach (PdfTextData data in textDatas)
             {
-                bool appended = true;
-                if (separeteLines.Count != 0)
+                bool startsNewLine = true;
+                if (separateLines.Count != 0)
                 {
-                    PdfTextDataList line = separeteLines[separeteLines.Count - 1];
+                    PdfTextDataList line = separateLines[separateLines.Count - 1];
                     PdfTextData one = line[0];
                     // Pieces join a line only when top, bottom, font size and font match the
                     // line's first piece exactly; a piece that differs at all starts a new line.
                     if (one.Bounds.Top == data.Bounds.Top && one.Bounds.Bottom == data.Bounds.Bottom && one.FontSize == data.FontSize && one.Font == data.Font)
                     {
                         line.Add(data);
-                        appended = false;
+                        startsNewLine = false;
                     }
                 }
 
-                if (appended)
+                if (startsNewLine)
                 {
-                    separeteLines.Add(new PdfTextDataList(){data});
+                    separateLines.Add(new PdfTextDataList(){data});
                 }
             }
 
@@ -684,20 +681,20 @@ namespace PdfParser
             // a longer string whose start it shares.
             textArr.Sort((a, b) => a.Length.CompareTo(b.Length));
             List<PdfTextDataList> fixedLines = new List<PdfTextDataList>();
-            PdfTextDataList[] spaces = separeteLines.Where(x => String.IsNullOrWhiteSpace(x.GetString())).ToArray();
+            PdfTextDataList[] spaces = separateLines.Where(x => String.IsNullOrWhiteSpace(x.GetString())).ToArray();
             fixedLines.AddRange(spaces);
             foreach (PdfTextDataList space in spaces)
             {
-                separeteLines.Remove(space);
+                separateLines.Remove(space);
             }
 
-            List<String> serachStrings = new List<string>();
+            List<String> searchStrings = new List<string>();
             while (textArr.Count != 0)
             {
-                IOrderedEnumerable<PdfTextDataList> lineResults = separeteLines.Where(item => item.GetString().StartsWith(textArr[0])).OrderBy(item => item.Count);
+                IOrderedEnumerable<PdfTextDataList> lineResults = separateLines.Where(item => item.GetString().StartsWith(textArr[0])).OrderBy(item => item.Count);
                 if (lineResults.Count() == 0)
                 {
-                    serachStrings.Add(textArr[0]);
+                    searchStrings.Add(textArr[0]);
                 }
                 foreach (PdfTextDataList lineResult in lineResults)
                 {
@@ -714,20 +711,20 @@ namespace PdfParser
                             line.Add(t);
                         }
 
-                        // Only the split-off head is kept here; the rest stays in separeteLines so
+                        // Only the split-off head is kept here; the rest stays in separateLines so
                         // later strings or the final AddRange can still place it.
                         fixedLines.Add(line);
                         break;
                     }
                     fixedLines.Add(lineResult);
-                    separeteLines.Remove(lineResult);
+                    separateLines.Remove(lineResult);
                     break;
                 }
 
                 textArr.RemoveAt(0);
             }
 
-            fixedLines.AddRange(separeteLines);
+            fixedLines.AddRange(separateLines);
             List<PdfTextDataList> removeLines = new List<PdfTextDataList>();
             PdfCanvas pageCanvas = newPage.Canvas;
             
@@ -791,11 +788,11 @@ namespace PdfParser
         {
             PdfCanvas pageCanvas = newPage.Canvas;
             IEnumerable<PdfPaintedImage> images = oldPage.GetPaintedImages();
-            IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> glyps = glyphs.Select(g => new GlyphRectangle<IRedactionGlyph, RectangleF> (g, new RectangleF((float)g.X, (float)g.Y, (float)g.Width, (float)g.Height)));
+            IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> glyphRectangles = glyphs.Select(g => new GlyphRectangle<IRedactionGlyph, RectangleF> (g, new RectangleF((float)g.X, (float)g.Y, (float)g.Width, (float)g.Height)));
             foreach (PdfPaintedImage image in images)
             {
                 System.Drawing.RectangleF imageRect = image.Bounds.ToRectangleF();
-                IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> intersectingGlyphs = glyps.Where(gr => gr.Rect.IntersectsWith(imageRect));
+                IEnumerable<GlyphRectangle<IRedactionGlyph, RectangleF>> intersectingGlyphs = glyphRectangles.Where(gr => gr.Rect.IntersectsWith(imageRect));
                 if (intersectingGlyphs.Count() == 0)
                 {
                     // Images that touch no redaction area are drawn again unchanged from the same
@@ -818,13 +815,13 @@ namespace PdfParser
 
                     foreach (var ig in intersectingGlyphs)
                     {
-                        RectangleF interception = RectangleF.Intersect(ig.Rect, imageRect);
-                        RectangleF translated = new RectangleF(interception.X, interception.Y, interception.Width, interception.Height);
+                        RectangleF intersection = RectangleF.Intersect(ig.Rect, imageRect);
+                        RectangleF translated = new RectangleF(intersection.X, intersection.Y, intersection.Width, intersection.Height);
                         // Moves the overlap into the image's own coordinates before it is scaled
                         // to pixels. For example, with bounds 200 points wide and a bitmap 800
                         // pixels wide, wFactor is 4, so an overlap 10 points from the left edge
                         // lands at pixel 40.
-                        translated.Offset(-(float)imageRect.Left, -(float)imageRect.Top);
+                        translated.Offset(-imageRect.Left, -imageRect.Top);
                         translated.X *= wFactor;
                         translated.Width *= wFactor;
                         translated.Y *= hFactor;
@@ -832,10 +829,10 @@ namespace PdfParser
 
                         Color cl = ig.Glyph.Color;
                         System.Drawing.Color color = System.Drawing.Color.FromArgb(cl.A, cl.R, cl.G, cl.B);
-                        System.Drawing.Brush pen = new SolidBrush(color);
+                        System.Drawing.Brush brush = new SolidBrush(color);
                         
-                        originalImageGraphics.FillRectangle(pen, translated);
-                        pen.Dispose();
+                        originalImageGraphics.FillRectangle(brush, translated);
+                        brush.Dispose();
                     }
 
                     PdfImage modifiedImage = document.AddImage(originalImage);
