@@ -144,10 +144,10 @@ namespace PdfParser.Models
 			Height = Math.Max(Height, glyph.Height);
 
 			// The new length is the characters of both glyphs plus one for the space.
-			var oldSize = text.Length + glyph.Text.Length + 1;
-			Array.Resize(ref charsX, oldSize);
-			Array.Resize(ref charsWidth, oldSize);
-			Array.Resize(ref charAvailableMask, oldSize);
+			var newSize = text.Length + glyph.Text.Length + 1;
+			Array.Resize(ref charsX, newSize);
+			Array.Resize(ref charsWidth, newSize);
+			Array.Resize(ref charAvailableMask, newSize);
 
 			for (int i = 0; i < glyph.Text.Length; ++i)
 			{
@@ -162,7 +162,7 @@ namespace PdfParser.Models
 			charAvailableMask[text.Length] = true;
 
 			text += " " + glyph.text;
-			Width = charsX[oldSize - 1] - X + charsWidth[oldSize - 1];
+			Width = charsX[newSize - 1] - X + charsWidth[newSize - 1];
 		}
 
 		private double fontSize;
