@@ -41,7 +41,7 @@ namespace PdfParser
                     words.Add(wordw);
                 }
             }
-            doSetText(words, rbPage, 0);
+            doSetText(words, rbPage, TextLayerType.PdfEmbedded);
         }
 
         public static void SetTextOCR(Bitmap image, float zoomFactor, IPageModel rbPage)
@@ -322,16 +322,15 @@ namespace PdfParser
         }
 
         /// <summary>
-        /// Throws on an empty list, because Aggregate needs at least one element. The returned
-        /// Right and Bottom values are passed on as width and height.
+        /// Throws on an empty list, because Aggregate needs at least one element.
         /// </summary>
         private static RectangleF coverRectangle(List<RectangleF> rects)
         {
             float Left   = rects.Aggregate((best, cur) => (cur.X < best.X) ? cur : best).X;
             float Top    = rects.Aggregate((best, cur) => (cur.Y < best.Y) ? cur : best).Y;
-            float Right  = rects.Aggregate((best, cur) => (cur.X > best.X) ? cur : best).X + rects.Last().Width - Left;
-            float Bottom = rects.Aggregate((best, cur) => (cur.Y + cur.Height > best.Y + best.Height) ? cur : best).Y + rects.Aggregate((best, cur) => (cur.Y + cur.Height > best.Y + best.Height) ? cur : best).Height - Top;
-            return new RectangleF(Left, Top, Right, Bottom);
+            float Width  = rects.Aggregate((best, cur) => (cur.X > best.X) ? cur : best).X + rects.Last().Width - Left;
+            float Height = rects.Aggregate((best, cur) => (cur.Y + cur.Height > best.Y + best.Height) ? cur : best).Y + rects.Aggregate((best, cur) => (cur.Y + cur.Height > best.Y + best.Height) ? cur : best).Height - Top;
+            return new RectangleF(Left, Top, Width, Height);
         }
 
         /// <summary>
