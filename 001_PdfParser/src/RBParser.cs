@@ -247,9 +247,7 @@ namespace PdfParser
 
 		private Bitmap muPdfGetRenderedPage(string path, int pageNumber, float zoomFactor)
 		{
-			Bitmap bmp = null;
-			bmp = MuPdfWrapper.ExtractPage(new FileSource(path), pageNumber, zoomFactor);
-			return bmp;
+			return MuPdfWrapper.ExtractPage(new FileSource(path), pageNumber, zoomFactor);
 		}
 
 		/// <summary>
@@ -317,7 +315,7 @@ namespace PdfParser
 			// Get root action
 			foreach (var rootBookmark in document.OutlineRoot.Children)
 			{
-				// reporduce via recursion
+				// reproduce via recursion
 				var rootRbBookmark = makeBookmark(pageMapping, rootBookmark);
 				rbDocument.Bookmarks.Add(rootRbBookmark);
 				AddBookmarks(pageMapping, rootBookmark.Children, rootRbBookmark);
