@@ -11,22 +11,22 @@ namespace PdfParser
     /// </summary>
     class PdfTextDataList:ObservableCollection<PdfTextData>
     {
-        private string _s;
-        private bool _getString;
+        private string _cachedString;
+        private bool _isStringCurrent;
 
         public PdfTextDataList():base()
         {
-            _s = string.Empty;
+            _cachedString = string.Empty;
             // Any add, remove or replace invalidates the cached string so the next GetString
             // rebuilds it.
-            CollectionChanged += (s, e) => _getString = false;
+            CollectionChanged += (s, e) => _isStringCurrent = false;
         }
 
         public string GetString()
         {
             // The flag is read outside the lock, so two callers may both rebuild; each writes the
             // same result.
-            if (!_getString)
+            if (!_isStringCurrent)
             {
                 lock (this)
                 {
@@ -35,11 +35,11 @@ namespace PdfParser
                     {
                         str.Append(s);
                     }
-                    _s = str.ToString();
-                    _getString = true;
+                    _cachedString = str.ToString();
+                    _isStringCurrent = true;
                 }
             }
-            return _s;
+            return _cachedString;
         }
     }
 }
