@@ -123,15 +123,15 @@ namespace PdfParser
                     }
 
                     // Convert two bool's (that still have string type) to normal bool's:
-                    int wholeWord = 0;
+                    int flag = 0;
                     // Both flag cells must exist before they are indexed. Quotes are stripped so
                     // that "1" from a quoted cell still parses. Any nonzero number counts as true.
-                    if (ind + 2 <= cells.Length && int.TryParse(cells[ind].Replace("\"", ""), out wholeWord))
+                    if (ind + 2 <= cells.Length && int.TryParse(cells[ind].Replace("\"", ""), out flag))
                     {
-                        model.WholeWord = wholeWord == 0 ? false : true;
-                        if (int.TryParse(cells[ind + 1].Replace("\"", ""), out wholeWord))
+                        model.WholeWord = flag == 0 ? false : true;
+                        if (int.TryParse(cells[ind + 1].Replace("\"", ""), out flag))
                         {
-                            model.CaseSensitive = wholeWord == 0 ? false : true;
+                            model.CaseSensitive = flag == 0 ? false : true;
 
                             // If content of phrase is correct we add it to result collection:
                             if (!string.IsNullOrWhiteSpace(model.Content))
@@ -321,9 +321,9 @@ namespace PdfParser
         {
             // This writes the header and all rows collected since the last reset. The log is not
             // cleared by saving.
-            using (var csvBuilder = new StreamWriter(fileName))
+            using (var sw = new StreamWriter(fileName))
             {
-                csvBuilder.Write(logBuilder.ToString());
+                sw.Write(logBuilder.ToString());
             }
         }
         
@@ -348,7 +348,6 @@ namespace PdfParser
             string result = string.Empty;
             foreach (var card in networkCards)
             {
-                var addr = card.GetIPProperties();
                 // The first adapter with a non-empty physical address is used. If none has one,
                 // the empty string is still hashed.
                 result = card.GetPhysicalAddress().ToString();
