@@ -94,7 +94,7 @@ namespace PdfParser
 					page.Height = isVertical ? pdfPage.ArtBox.Width : pdfPage.ArtBox.Height;
 					page.Width = isVertical ? pdfPage.ArtBox.Height : pdfPage.ArtBox.Width;
 					page.PageNumber = pageNumber++;
-					page.PageOrientation = pdfPage.Orientation == PdfPaperOrientation.Portait ? Orientation.Portrait : Orientation.Landscape;
+					page.PageOrientation = pdfPage.Orientation == PdfPaperOrientation.Portrait ? Orientation.Portrait : Orientation.Landscape;
 
 					getText(pdfPage, page);
 

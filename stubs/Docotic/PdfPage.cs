@@ -78,12 +78,12 @@ namespace BitMiracle.Docotic.Pdf
             }
         }
 
-        /// <summary> Portait when the height is at least the width; setting the other one swaps them </summary>
+        /// <summary> Portrait when the height is at least the width; setting the other one swaps them </summary>
         public PdfPaperOrientation Orientation
         {
             get
             {
-                return Height >= Width ? PdfPaperOrientation.Portait : PdfPaperOrientation.Landscape;
+                return Height >= Width ? PdfPaperOrientation.Portrait : PdfPaperOrientation.Landscape;
             }
 
             set

@@ -7,7 +7,7 @@ namespace BitMiracle.Docotic.Pdf
 {
     public enum PdfRotation { Rotate0, Rotate90, Rotate180, Rotate270 }
 
-    public enum PdfPaperOrientation { Portait, Landscape }
+    public enum PdfPaperOrientation { Portrait, Landscape }
 
     public enum PdfDrawMode { Fill, Stroke }
 
